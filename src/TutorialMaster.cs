@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class TutorialMaster : MonoBehaviour
+{
+    private void Start() 
+    {
+        
+    }
+}
