@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Spine.Unity;
 
 public partial class GameMaster : MonoBehaviour
 {
@@ -504,6 +503,8 @@ public partial class GameMaster : MonoBehaviour
                 case 1:     rankGameType = DataMaster.RankGameType.Turn;        break;
                 case 2:     rankGameType = DataMaster.RankGameType.Time;        break;
                 case 3:     rankGameType = DataMaster.RankGameType.Survive;     break;
+                case 4:     rankGameType = DataMaster.RankGameType.Over;        break;
+                case 5:     rankGameType = DataMaster.RankGameType.Combo;       break;
             }
 
             StartCoroutine(StartProcess());
