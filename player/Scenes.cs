@@ -1,6 +1,7 @@
 // The host's part that a Unity project keeps in its scene files: the three scenes, built in code from the game's
 // own classes. Only the fields whose shape matters are wired here; the engine stand-in fills the rest with blanks.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -25,7 +26,10 @@ namespace Player
 
         static void BuildTitle()
         {
-            Engine.Set(Add<Title>("Title"), "objAgreementMarks", new GameObject[2]);
+            var title = Add<Title>("Title");
+            var frame = Add<Image>("objAgreementFrame", title.transform).gameObject;
+            Engine.Set(title, "objAgreementFrame", frame);
+            Engine.Set(title, "objAgreementMarks", new[] { Add<Image>("Mark0", frame.transform).gameObject, Add<Image>("Mark1", frame.transform).gameObject });
             Add<TitleManager>("TitleManager");
         }
 
@@ -41,6 +45,7 @@ namespace Player
             Add<AudioManager>("AudioManager");
             Add<ResourceManager>("ResourceManager");
             var menu = Add<MenuManager>("MenuManager");
+            Popup(menu, "objMenu");
             Popup(menu, "objReviewPopup");
             Popup(menu, "objStagePopup", "textStagePopup");
             Add<AnalyticsManager>("AnalyticsManager");
@@ -95,13 +100,12 @@ namespace Player
         // A popup that the scene keeps hidden until the game shows it, with its text inside it.
         static void Popup(Component owner, string field, string textField = null)
         {
-            var popup = new GameObject(field);
-            popup.transform.SetParent(owner.transform, false);
+            var popup = Add<Image>(field, owner.transform).gameObject;
             popup.SetActive(false);
             Engine.Set(owner, field, popup);
             if (textField != null)
             {
-                Engine.Set(owner, textField, Add<UnityEngine.UI.Text>(textField, popup.transform));
+                Engine.Set(owner, textField, Add<Text>(textField, popup.transform));
             }
         }
 

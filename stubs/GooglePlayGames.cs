@@ -54,14 +54,14 @@ namespace GooglePlayGames
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            if (!user.authenticated || board == null) { callback?.Invoke(false); return; }
+            if (!user.authenticated) { callback?.Invoke(false); return; }
             if (!scores.TryGetValue(board, out long best) || score > best) scores[board] = score;
             callback?.Invoke(true);
         }
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (!user.authenticated || achievementID == null) { callback?.Invoke(false); return; }
+            if (!user.authenticated) { callback?.Invoke(false); return; }
             this.progress[achievementID] = progress;
             callback?.Invoke(true);
         }
@@ -113,11 +113,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum SavedGameRequestStatus
     {
-        Success = 1,
-        TimeoutError = -1,
-        InternalError = -2,
-        AuthenticationError = -3,
-        BadInputError = -4
+        Success = 1
     }
 
     public enum ConflictResolutionStrategy
@@ -179,7 +175,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
         public void OpenWithAutomaticConflictResolution(string filename, DataSource source,
             ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (filename == null) { callback(SavedGameRequestStatus.BadInputError, null); return; }
             if (!games.TryGetValue(filename, out SavedGameMetadata game))
                 games[filename] = game = new SavedGameMetadata { Filename = filename };
             callback(SavedGameRequestStatus.Success, game);
@@ -188,7 +183,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
         public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData,
             Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
         {
-            if (!(metadata is SavedGameMetadata game)) { callback(SavedGameRequestStatus.BadInputError, null); return; }
+            var game = (SavedGameMetadata)metadata;
             if (updateForMetadata.UpdatedDescription != null) game.Description = updateForMetadata.UpdatedDescription;
             game.Data = updatedBinaryData == null ? new byte[0] : (byte[])updatedBinaryData.Clone();
             game.LastModifiedTimestamp = DateTime.UtcNow;
@@ -197,7 +192,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
         public void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback)
         {
-            if (!(metadata is SavedGameMetadata game)) { completedCallback(SavedGameRequestStatus.BadInputError, null); return; }
+            var game = (SavedGameMetadata)metadata;
             completedCallback(SavedGameRequestStatus.Success, (byte[])game.Data.Clone());
         }
     }
