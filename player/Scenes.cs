@@ -36,7 +36,7 @@ namespace Player
         static void BuildMain()
         {
             Add<Camera>("Main Camera");
-            Add<UIManager>("UIManager");
+            var ui = Add<UIManager>("UIManager");
             var info = Add<PlayerInfoManager>("PlayerInfoManager");
             Popup(info, "objChargePopup");
             Popup(info, "objItemAddPopup", "textItemAddName");
@@ -88,6 +88,11 @@ namespace Player
             ground.transform.position = new Vector2(0f, -4.6f);
             ground.gameObject.AddComponent<DropCollisionManager>();
             Engine.Set(gm, "objPhysicFrames", frames);
+
+            // The shuffle gauge's image sits in the frame that time stages hide.
+            var gauge = new GameObject("ShuffleGauge");
+            Engine.Set(gm, "objShuffleGauge", gauge);
+            Engine.Set(ui, "imgShuffleGauge", Add<Image>("imgShuffleGauge", gauge.transform));
 
             var bigBoss = Object.Instantiate(ball.gameObject);
             bigBoss.name = "BigBossBall";
