@@ -787,7 +787,7 @@ public class UIManager : MonoBehaviour
         Show(false, textScoreUpExpect);
     }
 
-    // 터진 공의 효과. 색 공이면 그 색 목표 칸의 수가 하나 준다.
+    // 터진 공의 효과. 색 공이면 그 색 목표 칸의 수가, 오버 링크면 오버 목표의 수가 하나 준다.
     public void ShowReleaseEffect(BallType type, Vector3 pos, Ball target = null, BombType bombType = BombType.End)
     {
         GameObject effect = objReleaseEffects[releaseIndex];
@@ -795,7 +795,7 @@ public class UIManager : MonoBehaviour
         ShowAt(effect, pos, 0.5f);
         if (target)
         {
-            StartCoroutine(MoveEffect(effect, pos, target.transform.position, 0.3f));
+            StartCoroutine(MoveEffect(effect, pos, target, bombType, 0.3f));
         }
         if (bombType != BombType.End)
         {
@@ -808,16 +808,26 @@ public class UIManager : MonoBehaviour
             ballCounts[index]--;
             DrawBallCount(index);
         }
+        else if (type == BallType.Over)
+        {
+            ChangeOverGoalCount(goalLefts[(int)GoalType.Over] - 1);
+        }
     }
 
-    private IEnumerator MoveEffect(GameObject effect, Vector3 from, Vector3 to, float time)
+    // 보스에 닿은 폭탄 효과는 보스를 친다: 방패가 있으면 방패를, 없으면 체력을.
+    private IEnumerator MoveEffect(GameObject effect, Vector3 from, Ball target, BombType bombType, float time)
     {
+        Vector3 to = target.transform.position;
         for (float t = 0f; t < time; t += Time.deltaTime)
         {
             effect.transform.position = from + (to - from) * (t / time);
             yield return null;
         }
         effect.transform.position = to;
+        if (target.BallType == BallType.Boss)
+        {
+            GameMaster.getInstance.HitBossBomb(bombType);
+        }
     }
 
     public void ClearAllReleaseEffect()

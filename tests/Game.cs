@@ -53,7 +53,8 @@ public static class Game
     // Touching balls of one colour, linked one after another, as long as the board allows up to n.
     public static List<Ball> FindLink(int n = 3)
     {
-        var colours = Balls.Where(b => (int)b.BallType < 5).ToList();
+        // Balls born after the 100th may take a spot that another ball holds: a touch there finds either.
+        var colours = Balls.Where(b => (int)b.BallType < 5 && !Balls.Any(o => o != b && Vector2.Distance(o.transform.position, b.transform.position) < 0.1f)).ToList();
         List<Ball> best = new List<Ball>();
         foreach (var start in colours)
         {
