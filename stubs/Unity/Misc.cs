@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public static class PlayerPrefs
     {
-        static Dictionary<string, object> prefs;
+        static Dictionary<string, int> prefs;
         static string filePath;
 
         public static string FilePath
@@ -53,37 +53,26 @@ namespace UnityEngine
             set { filePath = value; prefs = null; }
         }
 
-        // Lines of "<i|f|s> <key> <value>", key and value escaped.
-        static Dictionary<string, object> Prefs
+        // Lines of "<key> <value>", the key escaped.
+        static Dictionary<string, int> Prefs
         {
             get
             {
                 if (prefs != null) return prefs;
-                prefs = new Dictionary<string, object>();
+                prefs = new Dictionary<string, int>();
                 if (!File.Exists(FilePath)) return prefs;
-                foreach (var parts in File.ReadAllLines(FilePath).Select(l => l.Split(' ')).Where(p => p.Length == 3))
-                {
-                    var value = Uri.UnescapeDataString(parts[2]);
-                    prefs[Uri.UnescapeDataString(parts[1])] = parts[0] == "i" ? int.Parse(value, CultureInfo.InvariantCulture)
-                        : parts[0] == "f" ? float.Parse(value, CultureInfo.InvariantCulture) : (object)value;
-                }
+                foreach (var parts in File.ReadAllLines(FilePath).Select(l => l.Split(' ')).Where(p => p.Length == 2))
+                    prefs[Uri.UnescapeDataString(parts[0])] = int.Parse(parts[1], CultureInfo.InvariantCulture);
                 return prefs;
             }
         }
 
-        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) => Prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static int GetInt(string key, int defaultValue = 0) => Prefs.TryGetValue(key, out var v) ? v : defaultValue;
         public static void SetInt(string key, int value) => Prefs[key] = value;
-        public static void SetFloat(string key, float value) => Prefs[key] = value;
-        public static void SetString(string key, string value) => Prefs[key] = value ?? "";
-        public static bool HasKey(string key) => Prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => Prefs.Remove(key);
-        public static void DeleteAll() => prefs = new Dictionary<string, object>();
+        public static void DeleteAll() => prefs = new Dictionary<string, int>();
 
-        public static void Save() => File.WriteAllLines(FilePath, Prefs.Select(kv =>
-            (kv.Value is int ? "i " : kv.Value is float ? "f " : "s ") + Uri.EscapeDataString(kv.Key) + " "
-            + Uri.EscapeDataString(Convert.ToString(kv.Value, CultureInfo.InvariantCulture))));
+        public static void Save() => File.WriteAllLines(FilePath,
+            Prefs.Select(kv => Uri.EscapeDataString(kv.Key) + " " + kv.Value.ToString(CultureInfo.InvariantCulture)));
     }
 
     public static class Debug
@@ -200,9 +189,7 @@ namespace UnityEngine
 
     public sealed class Animator : Behaviour
     {
-        // Stand-in only: the state last played.
-        public string currentState { get; private set; }
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => currentState = stateName;
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 
     public sealed class ParticleSystem : Component
@@ -233,7 +220,6 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
 
         public void Play() => isPlaying = clip;

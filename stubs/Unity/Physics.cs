@@ -14,7 +14,6 @@ namespace UnityEngine
         public RigidbodyType2D bodyType { get; set; }
         public bool freezeRotation { get; set; }
         public float rotation { get; set; }
-        public Vector2 velocity { get; set; }
 
         public void AddForce(Vector2 f) => force += f;
         public void MoveRotation(float angle) => rotation = angle;
@@ -89,7 +88,7 @@ namespace UnityEngine
         {
             var d = p - c.center;
             if (c is CircleCollider2D circle) return d.magnitude <= circle.radius + r;
-            var half = ((BoxCollider2D)c).size / 2;
+            var half = ((BoxCollider2D)c).size * 0.5f;
             float dx = Math.Max(Math.Abs(d.x) - half.x, 0), dy = Math.Max(Math.Abs(d.y) - half.y, 0);
             return dx * dx + dy * dy <= r * r;
         }
@@ -105,7 +104,7 @@ namespace UnityEngine
             if (a is BoxCollider2D) (a, ca, b, cb) = (b, cb, a, ca);
             var r = ((CircleCollider2D)a).radius;
             if (b is CircleCollider2D circle) return Vector2.Distance(ca, cb) < r + circle.radius;
-            var half = ((BoxCollider2D)b).size / 2;
+            var half = ((BoxCollider2D)b).size * 0.5f;
             var p = ca - cb;
             float dx = Math.Max(Math.Abs(p.x) - half.x, 0), dy = Math.Max(Math.Abs(p.y) - half.y, 0);
             return dx * dx + dy * dy < r * r || (dx == 0 && dy == 0);
