@@ -26,7 +26,7 @@ public class DBManager : MonoBehaviour
         SpecialGoalCol = 21, RockCountCol = 24, RockGoalCol = 27, JellyStarCol = 28, JellyGoalCol = 38,
         DropStartCol = 39, DropGoalCol = 40, BossTypeCol = 41, BossHpCol = 42, BossCountCol = 43, UFOGoalCol = 44,
         UFOHpCol = 49, UFOStartCol = 50, OverGoalCol = 51, OverCountCol = 52, ComboGoalCol = 53, WallCountCol = 54,
-        GoalScoreCol = 55, MaxScoreCol = 56, ColumnCount = 57;
+        GoalScoreCol = 55, MaxScoreCol = 56;
 
     const int ColorCount = (int)DataMaster.BallType.End;
 
@@ -36,10 +36,6 @@ public class DBManager : MonoBehaviour
     void LoadTable()
     {
         TextAsset table = Resources.Load<TextAsset>("StageTable");
-        if (table == null)
-        {
-            throw new InvalidOperationException("Resources/StageTable.txt is missing");
-        }
 
         rows = new Dictionary<string, string[]>();
         lastMissionSteps = new Dictionary<string, int>();
@@ -53,10 +49,6 @@ public class DBManager : MonoBehaviour
             }
 
             string[] cols = line.Split(new char[] { ' ', '\t', '|' }, StringSplitOptions.RemoveEmptyEntries);
-            if (cols.Length != ColumnCount)
-            {
-                throw new FormatException(string.Format("StageTable line {0}: {1} columns, not {2}", i + 1, cols.Length, ColumnCount));
-            }
 
             string stageStep = cols[0] + "-" + cols[1];
             int missionStep = int.Parse(cols[2]);
@@ -77,13 +69,7 @@ public class DBManager : MonoBehaviour
             LoadTable();
         }
 
-        string key = stageNum + "-" + stepNum + "-" + missionStep;
-        string[] row;
-        if (!rows.TryGetValue(key, out row))
-        {
-            throw new KeyNotFoundException("StageTable has no row " + key);
-        }
-        return row;
+        return rows[stageNum + "-" + stepNum + "-" + missionStep];
     }
 
     int GetValue(int stageNum, int stepNum, int missionStep, int col)
