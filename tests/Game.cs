@@ -50,15 +50,21 @@ public static class Game
 
     public static List<Ball> Balls => UnityEngine.Object.FindObjectsOfType<Ball>().Where(b => !b.IsDead).ToList();
 
-    // Touching balls of one colour, linked one after another, as long as the board allows up to n.
-    public static List<Ball> FindLink(int n = 3)
+    // Touching balls of one colour, linked one after another, as long as the board allows up to n: from a start
+    // that passes the check (else any plain ball) on through plain balls (no jelly).
+    public static List<Ball> FindLink(int n = 3, Func<Ball, bool> start = null)
     {
-        // Balls born after the 100th may take a spot that another ball holds: a touch there finds either.
-        var colours = Balls.Where(b => (int)b.BallType < 5 && !Balls.Any(o => o != b && Vector2.Distance(o.transform.position, b.transform.position) < 0.1f)).ToList();
+        // Balls born after the 100th may take a spot that another ball holds: a start has its spot alone, and a
+        // link goes through the first ball of a spot.
+        var all = Balls;
+        Func<Ball, Func<Ball, bool>, bool> shared = (b, with) => all.Any(o => o != b && with(o)
+            && Vector2.Distance(o.transform.position, b.transform.position) < 0.1f);
+        var colours = all.Where(b => (int)b.BallType < 5 && !shared(b, o => all.IndexOf(o) < all.IndexOf(b))).ToList();
+        var plain = colours.Where(b => b.Hp == 0).ToList();
         List<Ball> best = new List<Ball>();
-        foreach (var start in colours)
+        foreach (var first in colours.Where(b => (start ?? (s => s.Hp == 0))(b) && !shared(b, o => true)))
         {
-            var path = Extend(new List<Ball> { start }, colours, n);
+            var path = Extend(new List<Ball> { first }, plain, n);
             if (path.Count > best.Count)
             {
                 best = path;

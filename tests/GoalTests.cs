@@ -11,32 +11,13 @@ public class GoalTests
 
     static float D(Ball a, Ball b) => Vector2.Distance(a.transform.position, b.transform.position);
 
-    // Touching balls of one colour, up to n, from a start that passes the check (else any plain ball) on through plain
-    // balls. No gravity: balls born after the 100th take old spots, so a start has its spot alone, and one ball a spot.
-    static List<Ball> Chain(int n, Func<Ball, bool> start = null)
-    {
-        var all = Game.Balls;
-        Func<Ball, Func<Ball, bool>, bool> shared = (b, with) => all.Any(o => o != b && D(o, b) < 0.1f && with(o));
-        var balls = all.Where(b => (int)b.BallType < 5 && !shared(b, o => all.IndexOf(o) < all.IndexOf(b))).ToList();
-        return balls.Where(b => (start ?? (s => s.Hp == 0))(b) && !shared(b, o => true)).Select(s =>
-        {
-            var path = new List<Ball> { s };
-            for (Ball next; path.Count < n && (next = balls.FirstOrDefault(b => b.BallType == s.BallType && b.Hp == 0
-                && !path.Contains(b) && D(b, path[^1]) < 1.2f)) != null;)
-            {
-                path.Add(next);
-            }
-            return path;
-        }).OrderByDescending(p => p.Count).First();
-    }
-
     // Links the longest chains (from a start that passes the check while there is one) until that text shows.
     static void PlayUntil(string text, int n = 10, Func<Ball, bool> start = null)
     {
         for (int i = 0; i < 30 && Game.Text(text) == null; i++)
         {
-            var chain = Chain(n, start);
-            Game.Link(chain.Count < 3 ? Chain(n) : chain, 1f);
+            var chain = Game.FindLink(n, start);
+            Game.Link(chain.Count < 3 ? Game.FindLink(n) : chain, 1f);
         }
     }
 
@@ -46,7 +27,7 @@ public class GoalTests
     public void ABombBlastsTheBallsInItsAreaBreaksRocksAndPeelsJelly()
     {
         Game.Start(3, 8);
-        Game.Link(Chain(6));
+        Game.Link(Game.FindLink(6));
         var bomb = Game.Balls.Single(b => b.BallType == BallType.Bomb);
         var rocks = Game.Balls.Where(b => b.BallType == BallType.Rock).ToList();
         var rock = rocks[0];
@@ -74,11 +55,11 @@ public class GoalTests
     {
         Game.Start(4, 1, 5);
         Assert.Contains("bossShieldSprites[2]", Game.Screen);
-        Game.Link(Chain(6));
+        Game.Link(Game.FindLink(6));
         Game.Link(Game.Balls.Where(b => b.BallType == BallType.Bomb));
         Assert.DoesNotContain("bossShieldSprites[2]", Game.Screen);
         Assert.Equal("10", Game.Text("textBossHp"));
-        Game.Link(Chain(6));
+        Game.Link(Game.FindLink(6));
         int hp = int.Parse(Game.Text("textBossHp"));
         Game.Link(Game.Balls.Where(b => b.BallType == BallType.Bomb));
         Assert.Equal((hp - 3).ToString(), Game.Text("textBossHp"));
@@ -109,16 +90,16 @@ public class GoalTests
         Game.Start(3, 8);
         var rock = Game.Balls.Single(b => b.BallType == BallType.Rock && b.Hp == 1);
         Func<Ball, bool> byRock = b => b.Hp == 0 && D(b, rock) < 1.25f;
-        Game.Link(Chain(3, byRock));
+        Game.Link(Game.FindLink(3, byRock));
         Assert.True(Game.Balls.Contains(rock) && rock.BallType == BallType.Rock && rock.Hp == 0);
         Assert.Equal(Game.Balls.Count(b => b.BallType == BallType.Rock).ToString(), Game.Text("textRockGoalCount"));
-        Game.Link(Chain(3, byRock));
+        Game.Link(Game.FindLink(3, byRock));
         Assert.False(Game.Balls.Contains(rock) && rock.BallType == BallType.Rock);
         Assert.Equal(Game.Balls.Count(b => b.BallType == BallType.Rock).ToString(), Game.Text("textRockGoalCount"));
 
         // A jellied ball in a link loses one cover and stays; the goal counts it when its last cover goes.
         Game.Start(2, 4, 5);
-        var link = Chain(3, b => b.Hp > 0);
+        var link = Game.FindLink(3, b => b.Hp > 0);
         int hp = link[0].Hp;
         Game.Link(link);
         Assert.True(Game.Balls.Contains(link[0]) && link[0].Hp == hp - 1);
@@ -132,7 +113,7 @@ public class GoalTests
         PlayUntil("textFeverTime");
         Assert.Equal("POKKI TIME!", Game.Text("textFeverTime"));
         Game.Do("wait 1");
-        Game.Link(Chain(1), 0.5f);
+        Game.Link(Game.FindLink(1), 0.5f);
         Assert.NotEqual("0", Game.Text("textFeverCount"));
         Game.Do("wait 8");
         Assert.Equal("STAGE CLEAR", Game.Text("textGameClear"));
@@ -194,16 +175,16 @@ public class GoalTests
         Assert.Equal("MISSION CLEAR!", Game.Text("textClearChar"));
 
         Game.Start(3, 2, 5);
-        Game.Link(Chain(7), 1f);
+        Game.Link(Game.FindLink(7), 1f);
         Assert.Equal("0", Game.Text("textOverGoalCount"));
         Assert.True(GoalChecked(GoalType.Over));
         Assert.Equal("MISSION CLEAR!", Game.Text("textClearChar"));
 
         Game.Start(2, 5, 5);
-        Game.Link(Chain(6));
+        Game.Link(Game.FindLink(6));
         Assert.Equal("1", Game.Text("textBombCounts[0]"));
         Assert.False(GoalChecked(GoalType.Special));
-        Game.Link(Chain(6), 1f);
+        Game.Link(Game.FindLink(6), 1f);
         Assert.Equal("0", Game.Text("textBombCounts[0]"));
         Assert.True(GoalChecked(GoalType.Special));
         Assert.Equal("MISSION CLEAR!", Game.Text("textClearChar"));
@@ -211,7 +192,7 @@ public class GoalTests
         Game.Start(10, 8, 6);
         for (int i = 0; i < 3; i++)
         {
-            Game.Link(Chain(3), 1f);
+            Game.Link(Game.FindLink(3), 1f);
         }
         Assert.True(GoalChecked(GoalType.Combo));
         Assert.Equal("MISSION CLEAR!", Game.Text("textClearChar"));
