@@ -22,4 +22,19 @@ public class PlayTests
         Assert.NotEqual("0", Game.Text("textScore"));
         Assert.Equal("19", Game.Text("textLeftTurn"));
     }
+
+    [Fact]
+    public void EveryStepFromTheFirstToTheGamesEndHasAStageRow()
+    {
+        Game.Load();
+        var info = PlayerInfoManager.getInstance;
+        info.InitStageInfo(1, 1);
+        while (info.StageNum <= 30)
+        {
+            // A missing row, limit or goal name throws.
+            DBManager.getInstance.GetLimitType(info.StageNum, info.StepNum, 0);
+            DBManager.getInstance.GetGoalType(info.StageNum, info.StepNum, 0);
+            info.SetNextStageInit();
+        }
+    }
 }
