@@ -25,6 +25,8 @@ namespace Player
                     Console.Write(Run(line));
                 }
             }
+            // As the engine does when the app quits.
+            PlayerPrefs.Save();
         }
 
         /// <summary>Carries out one command; answers what it prints.</summary>

@@ -70,6 +70,7 @@ namespace Player
             Engine.Set(coinSpark, "time", 0.5f);
 
             var gm = Add<GameMaster>("GameMaster");
+            Popup(gm, "objTutoboxButton");
             Engine.Set(gm, "ballPool", Pool("BallPool", ball.gameObject, 80));
             Engine.Set(gm, "sparkPool", Pool("SparkPool", spark.gameObject, 50));
             Engine.Set(gm, "sparkCoinPool", Pool("SparkCoinPool", coinSpark.gameObject, 20));

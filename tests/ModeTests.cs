@@ -165,7 +165,7 @@ public class ModeTests
         Touch(Game.Balls.Single(b => b.BallType == BallType.Bomb), "release\nwait 5");
         Assert.Null(Game.Text("textTutos[2]"));
         Assert.True(Focus(0).activeSelf);
-        Assert.True(Game.Field<GameObject>(GameMaster.getInstance, "objTutoboxButton").activeSelf);
+        Assert.Contains("Image objTutoboxButton", Game.Screen);
 
         Game.Do("call GameMaster.OnClickedFocusBoxButton\nwait 1.5");
         Assert.True(Focus(1).activeSelf);
