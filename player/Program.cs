@@ -63,7 +63,8 @@ namespace Player
             {
                 return $"Error: {e.InnerException}\n";
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is InvalidCastException
+                || e is ArgumentOutOfRangeException || e is OverflowException)
             {
             }
             return $"cannot read: {line.Trim()}\n";

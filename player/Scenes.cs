@@ -117,7 +117,6 @@ namespace Player
 
         static GameObjectPool Pool(string name, GameObject prefab, int count)
         {
-            prefab.SetActive(false);
             var pool = Add<GameObjectPool>(name);
             Engine.Set(pool, "obj", prefab);
             Engine.Set(pool, "count", (short)count);

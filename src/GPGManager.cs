@@ -178,9 +178,9 @@ public class GPGManager : MonoBehaviour
 
         Social.localUser.Authenticate((bool success) =>
         {
-            loginSucces(success);
-
             isAuthenticating = false;
+
+            loginSucces(success);
             if (success)
             {
                 Debug.Log("Login successful!");
@@ -669,7 +669,10 @@ public class GPGManager : MonoBehaviour
             wait = new MyWaitEventHandler(waitEvent);
         }
 
-        load = handler;
+        if (handler != null)
+        {
+            load = new MyLoadEventHandler(handler);
+        }
 
         PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(
           "autosave",
@@ -683,6 +686,7 @@ public class GPGManager : MonoBehaviour
     {
         if (!this.Authenticated || isAuthenticating)
         {
+            save(string.Empty, string.Empty, false);
             return;
         }
 
@@ -696,12 +700,17 @@ public class GPGManager : MonoBehaviour
 
             PlayGamesPlatform.Instance.SavedGame.CommitUpdate(game, updatedMetadata, saveData, SavedGameWritten);
         }
+        else
+        {
+            save(string.Empty, string.Empty, false);
+        }
     }
 
     private void SavedGameOpenedToReadInfo(SavedGameRequestStatus status, ISavedGameMetadata game)
     {
         if (!this.Authenticated || isAuthenticating)
         {
+            readInfo(string.Empty, string.Empty, false);
             return;
         }
 
@@ -723,6 +732,7 @@ public class GPGManager : MonoBehaviour
     {
         if (!this.Authenticated || isAuthenticating)
         {
+            load(null, false);
             return;
         }
 
@@ -739,6 +749,10 @@ public class GPGManager : MonoBehaviour
     #region screenShot
     public void CaptureScreenshot()
     {
+        if (mScreenImage)
+        {
+            Destroy(mScreenImage);
+        }
         mScreenImage = new Texture2D(Screen.width, Screen.height);
         mScreenImage.ReadPixels(
             new Rect(0, 0, Screen.width, Screen.height), 0, 0);

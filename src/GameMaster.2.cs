@@ -319,6 +319,7 @@ public partial class GameMaster : MonoBehaviour {
 						if (jellyList [j] > 0 && Convert.ToInt32 (ballList [i].BallType) == (j % Convert.ToInt32 (DataMaster.BallType.End))) {
 							ballList [i].AddCover (j < Convert.ToInt32 (DataMaster.BallType.End) ? 1 : 2);
 							jellyList [j]--;
+							break;
 						}
 					}
 				}

@@ -74,6 +74,9 @@ public partial class GameMaster : MonoBehaviour {
 
                         isEarnFeverTime = isFeverTime;
 
+                        if (isEarnFeverTime)
+                            isEarnCoin = true;
+
                         if (!isTuturialMission)
                         {
                             UIManager.getInstance.ShowScoreUpUI(destroyBall.transform.position, 10);
@@ -752,17 +755,17 @@ public partial class GameMaster : MonoBehaviour {
                 if (feverCount > 140)
                     getCoin = 50;
                 else if (feverCount > 130)
-                    getCoin = 40 + (feverCount - 150);
+                    getCoin = 40 + (feverCount - 130);
                 else if (feverCount > 120)
-                    getCoin = 30 + (feverCount - 140);
+                    getCoin = 30 + (feverCount - 120);
                 else if (feverCount > 110)
-                    getCoin = 20 + (feverCount - 130);
+                    getCoin = 20 + (feverCount - 110);
                 else if (feverCount > 80)
-                    getCoin = 10 + Convert.ToInt32((feverCount - 100) * 0.33f);
+                    getCoin = 10 + Convert.ToInt32((feverCount - 80) * 0.33f);
                 else if (feverCount > 50)
-                    getCoin = 7 + Convert.ToInt32((feverCount - 70) * 0.1f);
+                    getCoin = 7 + Convert.ToInt32((feverCount - 50) * 0.1f);
                 else if (feverCount > 20)
-                    getCoin = 4 + Convert.ToInt32((feverCount - 40) * 0.06f);
+                    getCoin = 4 + Convert.ToInt32((feverCount - 20) * 0.06f);
                 else if (feverCount > 0)
                     getCoin = 2 + Convert.ToInt32(feverCount * 0.04f);
                 else

@@ -905,7 +905,7 @@ public partial class GameMaster : MonoBehaviour
 	private void ChangeGoalCount(DataMaster.BallType type, int value)
 	{
 		int typeIndex = Convert.ToInt32(type);
-		if (typeIndex > this.starGoalCounts.Length)
+		if (typeIndex >= this.starGoalCounts.Length)
 		{
 			return;
 		}

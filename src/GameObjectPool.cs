@@ -26,7 +26,7 @@ public class GameObjectPool : MonoBehaviour
                 newItem.transform.localScale = Vector3.one;
             }
 
-            obj.SetActive(false);
+            newItem.SetActive(false);
             stackPool.Push(newItem);
         }
     }

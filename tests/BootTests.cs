@@ -35,6 +35,7 @@ public class BootTests
         Game.Do("wait 1.2");
         Assert.NotNull(Object.FindObjectOfType<GameMaster>());
         Assert.Null(Game.Text("textNowLoading"));
+        Assert.Equal("cannot read: call StartGame\n", Game.Do("call StartGame"));
     }
 
     [Fact]

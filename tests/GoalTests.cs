@@ -113,13 +113,19 @@ public class GoalTests
         PlayUntil("textFeverTime");
         Assert.Equal("POKKI TIME!", Game.Text("textFeverTime"));
         Game.Do("wait 1");
-        Game.Link(Game.FindLink(1), 0.5f);
-        Assert.NotEqual("0", Game.Text("textFeverCount"));
+        // Each ball touched in Pokki time counts; the coins rise with the count, from each tier's floor.
+        int fever = 0;
+        for (int i = 0; i < 20 && Game.Text("textFeverCount") != null; i++)
+        {
+            fever = int.Parse(Game.Text("textFeverCount"));
+            Game.Link(Game.FindLink(1), 0.2f);
+        }
+        Assert.True(fever > 20);
         Game.Do("wait 8");
         Assert.Equal("STAGE CLEAR", Game.Text("textGameClear"));
         Assert.Equal("3", Game.Text("textClearStars"));
         int coin = int.Parse(Game.Text("textClearCoin"));
-        Assert.True(coin > 0);
+        Assert.True(coin >= (fever > 80 ? 10 : fever > 50 ? 7 : 4), $"{coin} coins for {fever}");
         Assert.Equal(2 + 3 + 5 + coin, PlayerInfoManager.getInstance.Gold);
         Assert.Equal(3, PlayerPrefs.GetInt("Stage_104_Star"));
         Game.Do("call GameMaster.OnClickedNextStageButton\nwait 1");
