@@ -785,7 +785,7 @@ public class Ball : MonoBehaviour
 
     public void ChangeBallType(DataMaster.BallType type)
     {
-        bool isDamaged = ((int)ballType < 5 && hp > 0);
+        bool isDamaged = ((int)ballType < (int)DataMaster.BallType.End && hp > 0);
 
         switch (type)
         {

@@ -213,7 +213,7 @@ public partial class GameMaster : MonoBehaviour {
 	}
 
 	IEnumerator CreateBalls () {
-		List<DataMaster.BallType> ballListTemp = new List<DataMaster.BallType> ();
+		List<DataMaster.BallType> ballTypeList = new List<DataMaster.BallType> ();
 
 		int[] jellyList = DBManager.getInstance.GetJellyStarList (PlayerInfoManager.getInstance.StageNum, PlayerInfoManager.getInstance.StepNum, missionStep);
 		int[] rockCountList = DBManager.getInstance.GetRockCountList (PlayerInfoManager.getInstance.StageNum, PlayerInfoManager.getInstance.StepNum, missionStep);
@@ -233,25 +233,25 @@ public partial class GameMaster : MonoBehaviour {
 			if (ballTypeNumList.Length > Convert.ToInt32 (typeTemp))
 				ballTypeNumList [Convert.ToInt32 (typeTemp)]--;
 
-			ballListTemp.Add (typeTemp);
+			ballTypeList.Add (typeTemp);
 		}
 
 		Ball ball = null;
-		if (ballListTemp.Count > 3) {
+		if (ballTypeList.Count > 3) {
 			for (int i = 0; i < 3; i++) {
-				ballListTemp [i] = GetRandomBallType (false);
+				ballTypeList [i] = GetRandomBallType (false);
 			}
 		}
 
 		WaitForSeconds delay = new WaitForSeconds (0.05f);
 		yield return delay;
-		Shuffle (ballListTemp);
+		Shuffle (ballTypeList);
 		yield return delay;
-		Shuffle (ballListTemp);
+		Shuffle (ballTypeList);
 		yield return delay;
 
-		for (int i = 0; i < ballListTemp.Count; i++) {
-			ball = CreateTypeBall (ballListTemp [i]);
+		for (int i = 0; i < ballTypeList.Count; i++) {
+			ball = CreateTypeBall (ballTypeList [i]);
 
 			if (ball) {
 				if (totalRockCount > 0) {
@@ -288,7 +288,7 @@ public partial class GameMaster : MonoBehaviour {
 		}
 
 		for (int i = 0; i < ballList.Count; i++) {
-			if ((int)ballList [i].BallType < 5 && ballList [i].Hp <= 0) {
+			if ((int)ballList [i].BallType < (int)DataMaster.BallType.End && ballList [i].Hp <= 0) {
 				if (jellyDist > 3) {
 					for (int j = 0; j < jellyList.Length; j++) {
 						if (jellyList [j] > 0 && Convert.ToInt32 (ballList [i].BallType) == (j % Convert.ToInt32 (DataMaster.BallType.End))) {
@@ -314,7 +314,7 @@ public partial class GameMaster : MonoBehaviour {
 
 		if (isLeftJelly) {
 			for (int i = 0; i < ballList.Count; i++) {
-				if ((int)ballList [i].BallType < 5 && ballList [i].Hp <= 0) {
+				if ((int)ballList [i].BallType < (int)DataMaster.BallType.End && ballList [i].Hp <= 0) {
 					for (int j = 0; j < jellyList.Length; j++) {
 						if (jellyList [j] > 0 && Convert.ToInt32 (ballList [i].BallType) == (j % Convert.ToInt32 (DataMaster.BallType.End))) {
 							ballList [i].AddCover (j < Convert.ToInt32 (DataMaster.BallType.End) ? 1 : 2);
@@ -340,11 +340,10 @@ public partial class GameMaster : MonoBehaviour {
 			return;
 
 		Ball ball = objBall.GetComponent<Ball> ();
-		int hpRock = hp;
 
 		if (ball) {
 			SetBallCreatePos (ball);
-			ball.InitRock (hpRock);
+			ball.InitRock (hp);
 			rockList.Add (ball);
 
 			ballList.Add (ball);
@@ -367,7 +366,7 @@ public partial class GameMaster : MonoBehaviour {
 		}
 
 		ball.InitUFO (typeIndex, ufoHpMax, hpIndex);
-		ball.transform.localPosition = new Vector2 (-1.5f + (float)(hpIndex % 3) * 2.0f, 4.0f);
+		ball.transform.localPosition = new Vector2 (-1.5f + (hpIndex % 3) * 2.0f, 4.0f);
 		ballList.Add (ball);
 		SetUFOHpTarget (ball);
 		ChangeUFOHpUI (ball);
@@ -474,7 +473,7 @@ public partial class GameMaster : MonoBehaviour {
 		List<Ball>.Enumerator enumeBall = ballList.GetEnumerator ();
 
 		while (enumeBall.MoveNext ()) {
-			if ((int)enumeBall.Current.BallType <= 6 && enumeBall.Current.BallType != type)
+			if ((int)enumeBall.Current.BallType <= (int)DataMaster.BallType.Bomb && enumeBall.Current.BallType != type)
 				enumeBall.Current.DisableCheckCol ();
 		}
 	}
@@ -805,7 +804,7 @@ public partial class GameMaster : MonoBehaviour {
 			Ball colBall = colBalls [i].gameObject.GetComponent<Ball> ();
 
 			if (colBall && !colBall.IsDead) {
-				if ((int)colBall.BallType < 5 && colBall.BallType == ball.BallType 
+				if ((int)colBall.BallType < (int)DataMaster.BallType.End && colBall.BallType == ball.BallType 
 					|| (colBall.BallType == DataMaster.BallType.UFO && ball.BallType != DataMaster.BallType.UFO && colBall.UFOType == ball.BallType) 
 					|| (colBall.BallType == DataMaster.BallType.UFO && ball.BallType == DataMaster.BallType.UFO && colBall.UFOType == ball.UFOType)
 					|| (colBall.BallType != DataMaster.BallType.UFO && ball.BallType == DataMaster.BallType.UFO && ball.UFOType == colBall.BallType)) {
@@ -836,7 +835,7 @@ public partial class GameMaster : MonoBehaviour {
 			Ball colBall = colBalls [i].gameObject.GetComponent<Ball> ();
 
 			if (colBall && !colBall.IsDead) {
-				if ((int)colBall.BallType < 5 && colBall.BallType == ball.BallType)
+				if ((int)colBall.BallType < (int)DataMaster.BallType.End && colBall.BallType == ball.BallType)
 					if (!recommandListTemp.Contains (colBall) && !checkList.Contains (colBall))
 						StartIsMatchedBalls (colBall);
 			}

@@ -84,7 +84,7 @@ public partial class GameMaster : MonoBehaviour {
                             if (isEarnFeverTime)
                                 UIManager.getInstance.ShowGetCoinEffect(destroyBall.transform.position);
 
-                            if (!isClearBigBossGoal && (int)destroyBall.BallType < 5)
+                            if (!isClearBigBossGoal && (int)destroyBall.BallType < (int)DataMaster.BallType.End)
                             {
                                 if (bigBossBall.transform.position.x - 1.5f <= destroyBall.transform.position.x
                                     && bigBossBall.transform.position.x + 1.5f >= destroyBall.transform.position.x)
@@ -154,28 +154,28 @@ public partial class GameMaster : MonoBehaviour {
             }
         }
 
-        GameObject obj = null;
+        GameObject bombEffect = null;
 
         switch (thisBall.BombType)
         {
             case DataMaster.BombType.BombS:
-                obj = bombSPool.Pop();
-                bombSEffectList.Push(obj);
+                bombEffect = bombSPool.Pop();
+                bombSEffectList.Push(bombEffect);
                 break;
             case DataMaster.BombType.BombM:
-                obj = bombMPool.Pop();
-                bombMEffectList.Push(obj);
+                bombEffect = bombMPool.Pop();
+                bombMEffectList.Push(bombEffect);
                 break;
             case DataMaster.BombType.BombL:
-                obj = bombLPool.Pop();
-                bombLEffectList.Push(obj);
+                bombEffect = bombLPool.Pop();
+                bombLEffectList.Push(bombEffect);
                 break;
         }
 
-        if (obj)
+        if (bombEffect)
         {
-            obj.transform.position = thisBall.transform.position;
-            StartCoroutine(PlayBombEffect(obj, thisBall.BombType));
+            bombEffect.transform.position = thisBall.transform.position;
+            StartCoroutine(PlayBombEffect(bombEffect, thisBall.BombType));
         }
 
         KillBall(thisBall);

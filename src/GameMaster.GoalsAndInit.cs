@@ -549,7 +549,7 @@ public partial class GameMaster : MonoBehaviour
         InitInfoUI();
         ResetShuffleGauge();
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -830,7 +830,7 @@ public partial class GameMaster : MonoBehaviour
         Init();
         isEnableRebornBall = false;
         UIManager.getInstance.SetActiveForceButton(false);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -918,7 +918,7 @@ public partial class GameMaster : MonoBehaviour
         SetBallTypePercent();
         WaitForSeconds delayWait = new WaitForSeconds(0.1f);
         UIManager.getInstance.SetActiveForceButton(false);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -993,7 +993,7 @@ public partial class GameMaster : MonoBehaviour
         SetBallTypePercent();
         WaitForSeconds delayWait = new WaitForSeconds(0.1f);
         UIManager.getInstance.SetActiveForceButton(false);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }

@@ -188,7 +188,7 @@ public partial class GameMaster : MonoBehaviour
   {
     foreach (var ball in ballList)
     {
-      if ((int)ball.BallType <= 5 && ball.Hp > 0)
+      if ((int)ball.BallType <= (int)BallType.End && ball.Hp > 0)
       {
         ball.ChangeBallType(GetRandomBallType(false, ball.BallType));
       }
@@ -558,7 +558,7 @@ public partial class GameMaster : MonoBehaviour
         
         KillBall(checkList[i]);
         deadList.Push(checkList[i]);
-        if ((int)checkList[i].BallType < 5 || checkList[i].BallType == BallType.Link) //WARN: Link is Always Dead
+        if ((int)checkList[i].BallType < (int)BallType.End || checkList[i].BallType == BallType.Link) //WARN: Link is Always Dead
         {
           if (checkList[i].BallType != BallType.UFO)
             goalCount++;
@@ -575,7 +575,7 @@ public partial class GameMaster : MonoBehaviour
           }
         }        
       }
-      else if ((int)checkList[i].BallType < 5)
+      else if ((int)checkList[i].BallType < (int)BallType.End)
       {
         AttackJelly(checkList[i], true);
       }
@@ -990,7 +990,7 @@ public partial class GameMaster : MonoBehaviour
     {
       return;
     }
-    if ((int)ball.BallType >= 5 && ball.BallType != BallType.Link && ball.BallType != BallType.UFO)
+    if ((int)ball.BallType >= (int)BallType.End && ball.BallType != BallType.Link && ball.BallType != BallType.UFO)
     {
       return;
     }

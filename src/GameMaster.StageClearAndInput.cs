@@ -102,7 +102,7 @@ public partial class GameMaster : MonoBehaviour
 			UIManager.getInstance.SetMissionStepUI(this.missionStep + 1, this.missionStepMax);
 			if (this.limitType == DataMaster.LimitType.Turn)
 			{
-				if ((float)this.leftTurn >= (float)this.leftTurnMax * 0.18f)
+				if (this.leftTurn >= this.leftTurnMax * 0.18f)
 				{
 					this.leftTimeMax = (this.leftTime = 5);
 				}
@@ -136,7 +136,7 @@ public partial class GameMaster : MonoBehaviour
 				}
 				UIManager.getInstance.SetActiveBlackFrame(false);
 				UIManager.getInstance.SetActiveForceButton(false);
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < (int)DataMaster.ItemType.End; i++)
 				{
 					UIManager.getInstance.SetItemButton(i, false);
 				}
@@ -282,10 +282,10 @@ public partial class GameMaster : MonoBehaviour
 		}
 		while (this.rockHitEffectList.Count > 0)
 		{
-			GameObject gameObject = this.rockHitEffectList.Pop();
-			if (gameObject && gameObject.gameObject.activeSelf)
+			GameObject rockHitEffect = this.rockHitEffectList.Pop();
+			if (rockHitEffect && rockHitEffect.activeSelf)
 			{
-				this.rockHitEffectPool.Push(gameObject);
+				this.rockHitEffectPool.Push(rockHitEffect);
 			}
 		}
 	}
@@ -294,26 +294,26 @@ public partial class GameMaster : MonoBehaviour
 	{
 		while (this.bombSEffectList.Count > 0)
 		{
-			GameObject gameObject = this.bombSEffectList.Pop();
-			if (gameObject && gameObject.activeSelf)
+			GameObject bombEffect = this.bombSEffectList.Pop();
+			if (bombEffect && bombEffect.activeSelf)
 			{
-				this.bombSPool.Push(gameObject);
+				this.bombSPool.Push(bombEffect);
 			}
 		}
 		while (this.bombMEffectList.Count > 0)
 		{
-			GameObject gameObject = this.bombMEffectList.Pop();
-			if (gameObject && gameObject.activeSelf)
+			GameObject bombEffect = this.bombMEffectList.Pop();
+			if (bombEffect && bombEffect.activeSelf)
 			{
-				this.bombMPool.Push(gameObject);
+				this.bombMPool.Push(bombEffect);
 			}
 		}
 		while (this.bombLEffectList.Count > 0)
 		{
-			GameObject gameObject = this.bombLEffectList.Pop();
-			if (gameObject && gameObject.activeSelf)
+			GameObject bombEffect = this.bombLEffectList.Pop();
+			if (bombEffect && bombEffect.activeSelf)
 			{
-				this.bombLPool.Push(gameObject);
+				this.bombLPool.Push(bombEffect);
 			}
 		}
 	}
@@ -338,16 +338,16 @@ public partial class GameMaster : MonoBehaviour
 		{
 			this.KillBall(ball);
 			AudioManager.getInstance.PlaySeedSE();
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>((ball.Hp <= 0) ? this.objSeed : this.objFlower, ball.transform.position - Vector3.up * 0.3f, Quaternion.identity);
+			GameObject seed = UnityEngine.Object.Instantiate<GameObject>((ball.Hp <= 0) ? this.objSeed : this.objFlower, ball.transform.position - Vector3.up * 0.3f, Quaternion.identity);
 			if (ball.Hp > 0)
 			{
-				SpriteRenderer component = gameObject.GetComponent<SpriteRenderer>();
-				if (component && ball.SeedIndex < ResourceManager.getInstance.flowerGroundSprites.Length)
+				SpriteRenderer seedSprite = seed.GetComponent<SpriteRenderer>();
+				if (seedSprite && ball.SeedIndex < ResourceManager.getInstance.flowerGroundSprites.Length)
 				{
-					component.sprite = ResourceManager.getInstance.flowerGroundSprites[ball.SeedIndex];
+					seedSprite.sprite = ResourceManager.getInstance.flowerGroundSprites[ball.SeedIndex];
 				}
 			}
-			this.seedList.Add(gameObject);
+			this.seedList.Add(seed);
 			this.AddScore(200);
 			UIManager.getInstance.ShowScoreUpUI(ball.transform.position, 200);
 			this.ChangeDropGoalCount(1);
@@ -404,10 +404,10 @@ public partial class GameMaster : MonoBehaviour
 		yield return new WaitForSeconds(0.01f);
 		this.objLightningEffect.SetActive(true);
 		Ball changeBall = null;
-		int ran = this.rand.Next(0, Convert.ToInt32((float)this.ballList.Count * 0.5f));
+		int ran = this.rand.Next(0, Convert.ToInt32(this.ballList.Count * 0.5f));
 		for (int i = ran; i < this.ballList.Count; i++)
 		{
-			if ((int)this.ballList[i].BallType < 5)
+			if ((int)this.ballList[i].BallType < (int)DataMaster.BallType.End)
 			{
 				this.ballList[i].ChangeBallType(DataMaster.BallType.Rock);
 				this.rockList.Add(this.ballList[i]);
@@ -470,12 +470,12 @@ public partial class GameMaster : MonoBehaviour
 		{
 			yield break;
 		}
-		int count = 0;
+		int angle = 0;
 		WaitForSeconds delay = new WaitForSeconds(0.05f);
 		while (this.bigBossBall.gameObject.activeSelf)
 		{
-			this.bigBossBall.transform.localPosition = new Vector2(this.bigBossBall.transform.localPosition.x, 2.75f + (float)(Mathf.Sin((float)count * 0.017453292f) * 0.2f));
-			count += 5;
+			this.bigBossBall.transform.localPosition = new Vector2(this.bigBossBall.transform.localPosition.x, 2.75f + Mathf.Sin(angle * Mathf.Deg2Rad) * 0.2f);
+			angle += 5;
 			yield return delay;
 		}
 		yield break;
@@ -520,7 +520,7 @@ public partial class GameMaster : MonoBehaviour
 						}
 						else
 						{
-							if ((int)this.touchBall.BallType <= 6 || this.touchBall.BallType == DataMaster.BallType.Link || this.touchBall.BallType == DataMaster.BallType.UFO)
+							if ((int)this.touchBall.BallType <= (int)DataMaster.BallType.Bomb || this.touchBall.BallType == DataMaster.BallType.Link || this.touchBall.BallType == DataMaster.BallType.UFO)
 							{
 								if (!this.touchBall.IsMarked)
 								{
@@ -532,7 +532,7 @@ public partial class GameMaster : MonoBehaviour
 											if (Vector2.Distance(this.lastCheckBall.transform.localPosition, this.touchBall.transform.localPosition) <= 1.3000001f)
 											{
 												this.checkList.Add(this.touchBall);
-												if ((int)this.touchBall.BallType < 5)
+												if ((int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 												{
 													this.DisableCheckCol(this.touchBall.BallType);
 												}
@@ -622,7 +622,7 @@ public partial class GameMaster : MonoBehaviour
 													}
 													return;
 												}
-												if (this.touchBall.Hp == 0 && (int)this.touchBall.BallType < 5)
+												if (this.touchBall.Hp == 0 && (int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 												{
 													AudioManager.getInstance.PlayLinkBallSE();
 													this.ChangeToLinkBall(this.touchBall);
@@ -632,7 +632,7 @@ public partial class GameMaster : MonoBehaviour
 												}
 												break;
 											case DataMaster.ItemType.Hammer:
-												if ((int)this.touchBall.BallType < 5)
+												if ((int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 												{
 													AudioManager.getInstance.PlayHammerSE();
 													if (this.touchBall.Hp > 0)
@@ -658,7 +658,7 @@ public partial class GameMaster : MonoBehaviour
 												}
 												break;
 											case DataMaster.ItemType.Pallette:
-												if ((int)this.touchBall.BallType < 5)
+												if ((int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 												{
 													Stack<Ball> palletteBallStack = new Stack<Ball>();
 													foreach (Ball ball in this.ballList)
@@ -668,16 +668,16 @@ public partial class GameMaster : MonoBehaviour
 															palletteBallStack.Push(ball);
 														}
 													}
-													foreach (Ball ball2 in palletteBallStack)
+													foreach (Ball palletteBall in palletteBallStack)
 													{
-														if (ball2.Hp > 0)
+														if (palletteBall.Hp > 0)
 														{
-															for (int palletAttack = 0; palletAttack < ball2.Hp + 1; palletAttack++)
+															for (int palletAttack = 0; palletAttack < palletteBall.Hp + 1; palletAttack++)
 															{
-																this.AttackJelly(ball2, false);
+																this.AttackJelly(palletteBall, false);
 															}
 														}
-														this.BreakBall(ball2, true, false);
+														this.BreakBall(palletteBall, true, false);
 													}
 													AudioManager.getInstance.PlayColorLightSE();
 													if (this.isTuturialMission && this.tutorialStep >= 26)
@@ -695,7 +695,7 @@ public partial class GameMaster : MonoBehaviour
 												}
 												break;
 											case DataMaster.ItemType.Bomb:
-												if (this.touchBall.Hp == 0 && (int)this.touchBall.BallType < 5)
+												if (this.touchBall.Hp == 0 && (int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 												{
 													AudioManager.getInstance.PlayLinkBallSE();
 													this.ChangeToItemBomb(this.touchBall);
@@ -724,7 +724,7 @@ public partial class GameMaster : MonoBehaviour
 										{
 											this.lastCheckBall = this.touchBall;
 											this.checkList.Add(this.touchBall);
-											if ((int)this.touchBall.BallType < 5)
+											if ((int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 											{
 												this.DisableCheckCol(this.touchBall.BallType);
 											}
@@ -876,11 +876,11 @@ public partial class GameMaster : MonoBehaviour
 						this.ShowBombArea();
 					}
 				}
-				else if ((int)this.touchBall.BallType < 5)
+				else if ((int)this.touchBall.BallType < (int)DataMaster.BallType.End)
 				{
 					if (this.isFeverTime)
 					{
-						if (!this.isDestroyPlaying && this.deadList.Count == 0 && this.touchBall && !this.touchBall.IsDead && !this.touchBall.IsMarked && ((int)this.touchBall.BallType < 5 || this.touchBall.BallType == DataMaster.BallType.Link || this.touchBall.BallType == DataMaster.BallType.UFO))
+						if (!this.isDestroyPlaying && this.deadList.Count == 0 && this.touchBall && !this.touchBall.IsDead && !this.touchBall.IsMarked && ((int)this.touchBall.BallType < (int)DataMaster.BallType.End || this.touchBall.BallType == DataMaster.BallType.Link || this.touchBall.BallType == DataMaster.BallType.UFO))
 						{
 							this.DestroyMatchBalls(this.touchBall);
 							this.AddScore(this.GetBallsScore(this.deadList.Count));

@@ -14,7 +14,7 @@ public partial class GameMaster : MonoBehaviour
         isEnableRebornBall = false;
         var delayWait = new WaitForSeconds(0.1f);
         UIManager.getInstance.SetActiveForceButton(false);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -266,7 +266,7 @@ public partial class GameMaster : MonoBehaviour
     {
         yield return new WaitForSeconds(0.59f);
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -392,7 +392,7 @@ public partial class GameMaster : MonoBehaviour
         Init();
         isEnableRebornBall = false;
         UIManager.getInstance.SetActiveForceButton(false);
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }
@@ -541,7 +541,7 @@ public partial class GameMaster : MonoBehaviour
             yield return delayWait;
         }
 
-        itemType = (DataMaster.ItemType)(System.Enum.ToObject(typeof(DataMaster.ItemType), itemIndex));
+        itemType = (DataMaster.ItemType)itemIndex;
 
         isUseItemMode = true;
         UIManager.getInstance.SetItemButtonEffect(itemIndex, isUseItemMode);
@@ -626,7 +626,7 @@ public partial class GameMaster : MonoBehaviour
         isEnableRebornBall = false;
         UIManager.getInstance.SetActiveForceButton(false);
         
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < (int)DataMaster.ItemType.End; ++i)
         {
             UIManager.getInstance.SetItemButton(i, false);
         }

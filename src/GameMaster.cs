@@ -718,9 +718,9 @@ public partial class GameMaster : MonoBehaviour
 
         if (PlayerInfoManager.getInstance.StageNum == 1)
         {
-            var missionClearLog = $"{PlayerInfoManager.getInstance.StageNum}_{PlayerInfoManager.getInstance.StepNum}missionstart";
-            AnalyticsManager.getInstance.googleAnalytics.LogEvent(missionClearLog, missionClearLog, missionClearLog, 1);
-            AnalyticsManager.getInstance.googleAnalytics.LogScreen(missionClearLog);
+            var missionStartLog = $"{PlayerInfoManager.getInstance.StageNum}_{PlayerInfoManager.getInstance.StepNum}missionstart";
+            AnalyticsManager.getInstance.googleAnalytics.LogEvent(missionStartLog, missionStartLog, missionStartLog, 1);
+            AnalyticsManager.getInstance.googleAnalytics.LogScreen(missionStartLog);
         }
     }
 

@@ -47,7 +47,7 @@ public class ProgressTests
         Assert.Equal(250, PlayerInfoManager.getInstance.Gold);
     }
 
-    // As the first commit has it, a merge takes the cloud's records in place of the local ones.
+    // A merge takes the cloud's records in place of the local ones, as GameProgress.MergeWith is written.
     [Fact]
     public void MergingTakesTheCloudsStarsInPlaceOfTheLocalOnes()
     {
