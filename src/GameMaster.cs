@@ -987,7 +987,7 @@ public partial class GameMaster : MonoBehaviour
         bool linkExist = false;
         bool colorExist = false;
 
-        int[] colorNumList = new int[5];
+        int[] colorNumList = new int[System.Convert.ToInt32(DataMaster.BallType.End)];
         int colorType = 0;
         int colorTotalCount = 0;
         for(int i = 0; i < ballList.Count; i++)
