@@ -188,7 +188,7 @@ public partial class GameMaster : MonoBehaviour
   {
     foreach (var ball in ballList)
     {
-      if ((int)ball.BallType <= (int)BallType.End && ball.Hp > 0)
+      if ((int)ball.BallType <= 5 && ball.Hp > 0)
       {
         ball.ChangeBallType(GetRandomBallType(false, ball.BallType));
       }
